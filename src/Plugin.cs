@@ -22,7 +22,7 @@ namespace AutoHost
             // Created before the behaviour is added, because Log uses logSource without a null
             // check.
             logSource = BepInEx.Logging.Logger.CreateLogSource("AutoHost");
-            var harmony = new Harmony("yo.AutoHost");
+            var harmony = new Harmony(PluginInfo.PLUGIN_GUID);
             harmony.PatchAll();
 
             var behaviorObj = new GameObject("AutoHost");
@@ -31,7 +31,7 @@ namespace AutoHost
             behaviorObj.hideFlags = HideFlags.HideAndDontSave;
             behaviorObj.AddComponent<AutoHostBehavior>();
 
-            Log("AutoHost v0.1.3 loaded | Enabled=" + ConfigSettings.Enabled.Value);
+            Log("AutoHost v" + PluginInfo.PLUGIN_VERSION + " loaded | Enabled=" + ConfigSettings.Enabled.Value);
         }
 
         public static void Log(string message)
