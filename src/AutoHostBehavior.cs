@@ -1,7 +1,6 @@
 using HarmonyLib;
 using Photon.Pun;
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace AutoHost
@@ -93,7 +92,7 @@ namespace AutoHost
 
             SemiFunc.MainMenuSetMultiplayer();
 
-            SemiFunc.MenuActionHostGame((string)null, (List<string>)null);
+            SemiFunc.MenuActionHostGame(null, null);
 
             // "N" gives 32 hex digits without dashes. Taking 12 of them makes a 21-character name,
             // such as "autohost-" followed by 12 hex digits.
